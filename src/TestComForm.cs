@@ -49,6 +49,7 @@ namespace TestCom
             // DataReceived is raised on a worker thread rather than the UI thread, which is why
             // listBoxReadAdd marshals through Invoke before touching textBoxRead.
             this.serialPort1.DataReceived += getSerialBadgeTextIn;
+            this.serialPort1.ErrorReceived += getSerialBadgeError;
         }
 
         /// <summary>
@@ -456,7 +457,7 @@ namespace TestCom
             }
         }
 
-        private void getSerialBadgeError(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
+        private void getSerialBadgeError(object sender, System.IO.Ports.SerialErrorReceivedEventArgs e)
         {
             serialPort1.DiscardInBuffer();
             serialPort1.DiscardOutBuffer();
