@@ -47,7 +47,8 @@ namespace TestCom
         {
             this.InitializeComponent();
             // DataReceived is raised on a worker thread rather than the UI thread, which is why
-            // listBoxReadAdd marshals through Invoke before touching textBoxRead.
+            // listBoxReadAdd marshals through BeginInvoke before touching textBoxRead: it does not
+            // wait, as Close on the UI thread waits for that worker.
             this.serialPort1.DataReceived += getSerialBadgeTextIn;
             this.serialPort1.ErrorReceived += getSerialBadgeError;
         }
@@ -489,7 +490,7 @@ namespace TestCom
                 SetTextCallback d = new SetTextCallback(listBoxReadAdd);
                 object[] args = new object[1];
                 args[0] = val;
-                this.Invoke(d, args);
+                this.BeginInvoke(d, args);
             }
             else
             {

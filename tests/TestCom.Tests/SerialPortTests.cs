@@ -97,6 +97,15 @@ namespace TestCom.Tests
             FormDriver.Find<CheckBox>(this.form, "checkBoxLineFeed").Checked = true;
             this.Receive("ab");
             Assert.Equal("ab61 62" + Environment.NewLine, read.Text);
+
+            // The port raises DataReceived on a worker thread, which must not wait for the UI
+            // thread: Close, on the UI thread, waits for that worker.
+            Thread worker = new Thread(() => this.Receive("c"));
+            worker.IsBackground = true;
+            worker.Start();
+            Assert.True(worker.Join(2000));
+            Application.DoEvents();
+            Assert.Equal("ab61 62" + Environment.NewLine + "63" + Environment.NewLine, read.Text);
         }
 
         [Fact]
