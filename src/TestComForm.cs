@@ -47,7 +47,7 @@ namespace TestCom
         {
             this.InitializeComponent();
             // DataReceived is raised on a worker thread rather than the UI thread, which is why
-            // listBoxReadAdd marshals through BeginInvoke before touching textBoxRead: it does not
+            // textBoxReadAdd marshals through BeginInvoke before touching textBoxRead: it does not
             // wait, as Close on the UI thread waits for that worker.
             this.serialPort1.DataReceived += getSerialBadgeTextIn;
             this.serialPort1.ErrorReceived += getSerialBadgeError;
@@ -450,7 +450,7 @@ namespace TestCom
                 {
                     data = DMI.DMIConvert.AsciiStringToDecimalString(data, true);
                 }
-                listBoxReadAdd(data);
+                textBoxReadAdd(data);
             }
             catch (Exception ex)
             {
@@ -480,14 +480,14 @@ namespace TestCom
 
         private void DoOnError(string msgError)
         {
-            listBoxReadAdd(msgError);
+            textBoxReadAdd(msgError);
         }
 
-        private void listBoxReadAdd(string val)
+        private void textBoxReadAdd(string val)
         {
             if (this.textBoxRead.InvokeRequired == true)
             {
-                SetTextCallback d = new SetTextCallback(listBoxReadAdd);
+                SetTextCallback d = new SetTextCallback(textBoxReadAdd);
                 object[] args = new object[1];
                 args[0] = val;
                 this.BeginInvoke(d, args);
