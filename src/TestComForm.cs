@@ -246,7 +246,7 @@ namespace TestCom
             this.buttonToDeci.TabIndex = 0x10;
             this.buttonToDeci.Text = "To deci";
             this.buttonToDeci.UseVisualStyleBackColor = true;
-            this.buttonToDeci.Click += this.buttonToAscii_Click;
+            this.buttonToDeci.Click += this.buttonConvert_Click;
             this.buttonToHexa.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.buttonToHexa.Location = new Point(0x1d1, 0xce);
             this.buttonToHexa.Name = "buttonToHexa";
@@ -254,7 +254,7 @@ namespace TestCom
             this.buttonToHexa.TabIndex = 15;
             this.buttonToHexa.Text = "To Hexa";
             this.buttonToHexa.UseVisualStyleBackColor = true;
-            this.buttonToHexa.Click += this.buttonToAscii_Click;
+            this.buttonToHexa.Click += this.buttonConvert_Click;
             this.buttonToAscii.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.buttonToAscii.Location = new Point(520, 0xce);
             this.buttonToAscii.Name = "buttonToAscii";
@@ -262,7 +262,7 @@ namespace TestCom
             this.buttonToAscii.TabIndex = 14;
             this.buttonToAscii.Text = "To Ascii";
             this.buttonToAscii.UseVisualStyleBackColor = true;
-            this.buttonToAscii.Click += this.buttonToAscii_Click;
+            this.buttonToAscii.Click += this.buttonConvert_Click;
             this.panel1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.panel1.BackColor = Color.DarkSeaGreen;
             this.panel1.Controls.Add(this.checkBoxLinesByLine);
@@ -636,7 +636,7 @@ namespace TestCom
         /// This one handler serves all three buttons and picks the conversion by sender. Every line
         /// of textBoxRead is converted and appended below, leaving the original text in place.
         /// </summary>
-        private void buttonToAscii_Click(object sender, EventArgs e)
+        private void buttonConvert_Click(object sender, EventArgs e)
         {
             string[] strs = new string[this.textBoxRead.Lines.Length];
             int posstr = 0;
