@@ -487,10 +487,7 @@ namespace TestCom
         {
             if (this.textBoxRead.InvokeRequired == true)
             {
-                SetTextCallback d = new SetTextCallback(textBoxReadAdd);
-                object[] args = new object[1];
-                args[0] = val;
-                this.BeginInvoke(d, args);
+                this.BeginInvoke(new SetTextCallback(textBoxReadAdd), val);
             }
             else
             {
@@ -554,14 +551,12 @@ namespace TestCom
                 for (int i = 0; i < decivalues.Length; i++)
                 {
                     // The cast keeps only the low 8 bits, so 1FF (511) is sent as FF (255).
-                    byte n = (byte)DMI.DMIConvert.HexToDec(decivalues[i]);
-                    d[i] = n;
+                    d[i] = (byte)DMI.DMIConvert.HexToDec(decivalues[i]);
                 }
             }
             else if (radioButtonAscii.Checked == true)
             {
-                string s = text;
-                d = System.Text.Encoding.ASCII.GetBytes(s);
+                d = System.Text.Encoding.ASCII.GetBytes(text);
             }
 
             serialPort1.Write(d, 0, d.Length);
